@@ -240,6 +240,7 @@ namespace TrialFlashPlayer
             if (registryRunLeft != null)
             {
                 int runLeft = int.Parse(registryRunLeft);
+                _runLeft = runLeft;
                 if (runLeft < 0)
                 {
                     _runLeft = 0;
