@@ -16,8 +16,7 @@ namespace FlashPlayerCommons
 
         public static string EncryptDES3(string guid, string text)
         {
-            byte[] plain = Encoding.UTF8.GetBytes(text);
-            return Convert.ToBase64String(TransformDES3(guid, true, plain));
+            return Convert.ToBase64String(TransformDES3(guid, true, Encoding.UTF8.GetBytes(text)));
         }
 
         public static string DecryptDES3(string guid, string encoded)
