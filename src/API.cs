@@ -44,7 +44,7 @@ namespace TrialFlashPlayer
                     return licence.IsActivated;
 
                 case "activateProduct":
-                    object[] args = (object[])e.FunctionCall.Arguments;
+                    object[] args = e.FunctionCall.Arguments;
                     if (args != null && args.Length > 0 && args[0] is string)
                     {
                         return licence.activate((string)args[0]);

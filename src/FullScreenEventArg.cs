@@ -9,7 +9,7 @@ namespace TrialFlashPlayer
 
         public FullScreenEventArg(ExternalInterfaceCall functionCall) : base(functionCall)
         {
-            object[] args = (object[])functionCall.Arguments;
+            object[] args = functionCall.Arguments;
             if (args != null && args.Length > 0 && args[0] is bool)
             {
                 this._fullScreen = (bool)args[0];
